@@ -70,16 +70,15 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				AddPicture(Resources.nuanceBottom, 0, 560, DockStyle.Bottom);
 
 				AddLabel("Word:", 10, 20);
-				m_oWordTextBox = AddTextBox("m_oWordTextBox", 120, 18, 300, 20);
+				m_oWordTextBox = AddControl<TextBox>("m_oWordTextBox", 120, 18, 300, 20);
 				m_oWordTextBox.TextChanged += delegate { RefreshWord(); };
 				m_oWordStateLabel = AddLabel("", 430, 20);
 				m_oWordStateLabel.Name = "m_oWordStateLabel";
 
 				AddLabel("Transcriptions:", 10, 50);
-				m_oTranscriptionsListBox = AddListBox("m_oTranscriptionsListBox", 120, 48);
+				m_oTranscriptionsListBox = AddControl<ListBox>("m_oTranscriptionsListBox", 120, 48, 200, 80);
 				AddLabel("Similar words:", 330, 50);
-				m_oSimilarWordsListBox = AddListBox("m_oSimilarWordsListBox", 430, 48);
-				m_oSimilarWordsListBox.Width = 120;
+				m_oSimilarWordsListBox = AddControl<ListBox>("m_oSimilarWordsListBox", 430, 48, 120, 80);
 				m_oSimilarWordsListBox.SelectedIndexChanged += delegate
 				{
 					if (m_oSimilarWordsListBox.SelectedItem != null)
@@ -93,13 +92,13 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				m_oFormatStringsLabel.Name = "m_oFormatStringsLabel";
 
 				AddLabel("New transcriptions:", 10, 170);
-				m_oTranscriptionTextBox = AddTextBox("m_oTranscriptionTextBox", 120, 168, 300, 60);
+				m_oTranscriptionTextBox = AddControl<TextBox>("m_oTranscriptionTextBox", 120, 168, 300, 60);
 				m_oTranscriptionTextBox.Multiline = true;
 				m_oAddButton = AddButton("m_oAddButton", "Add", 430, 168, OnAdd);
 				m_oTrainButton = AddButton("m_oTrainButton", "Train", 430, 200, OnTrain);
 
 				AddLabel("Sound file (WAV):", 10, 245);
-				m_oSoundFileTextBox = AddTextBox("m_oSoundFileTextBox", 120, 243, 270, 20);
+				m_oSoundFileTextBox = AddControl<TextBox>("m_oSoundFileTextBox", 120, 243, 270, 20);
 				m_oBrowseButton = AddButton("m_oBrowseButton", "...", 395, 243, OnBrowse);
 				m_oBrowseButton.Width = 25;
 				m_oAddBySoundButton = AddButton("m_oAddBySoundButton", "Add by sound", 430, 243, OnAddBySound);
@@ -299,32 +298,20 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 			return oLabel;
 		}
 
-		private TextBox AddTextBox(string a_sName, int a_iX, int a_iY, int a_iWidth, int a_iHeight)
+		private T AddControl<T>(string a_sName, int a_iX, int a_iY, int a_iWidth, int a_iHeight) where T : Control, new()
 		{
-			TextBox oTextBox = new TextBox();
-			oTextBox.Name = a_sName;
-			oTextBox.SetBounds(a_iX, a_iY, a_iWidth, a_iHeight);
-			Controls.Add(oTextBox);
-			return oTextBox;
-		}
-
-		private ListBox AddListBox(string a_sName, int a_iX, int a_iY)
-		{
-			ListBox oListBox = new ListBox();
-			oListBox.Name = a_sName;
-			oListBox.SetBounds(a_iX, a_iY, 200, 80);
-			Controls.Add(oListBox);
-			return oListBox;
+			T oControl = new T();
+			oControl.Name = a_sName;
+			oControl.SetBounds(a_iX, a_iY, a_iWidth, a_iHeight);
+			Controls.Add(oControl);
+			return oControl;
 		}
 
 		private Button AddButton(string a_sName, string a_sText, int a_iX, int a_iY, EventHandler a_oClick)
 		{
-			Button oButton = new Button();
-			oButton.Name = a_sName;
+			Button oButton = AddControl<Button>(a_sName, a_iX, a_iY, 115, 25);
 			oButton.Text = a_sText;
-			oButton.SetBounds(a_iX, a_iY, 115, 25);
 			oButton.Click += a_oClick;
-			Controls.Add(oButton);
 			return oButton;
 		}
 
