@@ -30,6 +30,10 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 		/// Word last added or trained successfully during the current showing.
 		/// </summary>
 		private string m_sResult;
+		/// <summary>
+		/// Set while RefreshWord fills the similar words, whose list then selects a word by itself.
+		/// </summary>
+		private bool m_bRefreshing;
 
 		private TextBox m_oWordTextBox;
 		private ListBox m_oTranscriptionsListBox;
@@ -81,7 +85,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				m_oSimilarWordsListBox = AddControl<ListBox>("m_oSimilarWordsListBox", 430, 48, 120, 80);
 				m_oSimilarWordsListBox.SelectedIndexChanged += delegate
 				{
-					if (m_oSimilarWordsListBox.SelectedItem != null)
+					if (!m_bRefreshing && m_oSimilarWordsListBox.SelectedItem != null)
 					{
 						m_oWordTextBox.Text = (string)m_oSimilarWordsListBox.SelectedItem;
 					}
@@ -175,8 +179,10 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				bool bIsDisabled = m_oSpat.IsWordDisabled(sWord);
 
 				m_oTranscriptionsListBox.DataSource = m_oSpat.GetTranscriptions(sWord, false);
+				m_bRefreshing = true;
 				m_oSimilarWordsListBox.DataSource = m_oSpat.GetSimilarWords(sWord);
 				m_oSimilarWordsListBox.SelectedIndex = -1;
+				m_bRefreshing = false;
 				m_oWordStateLabel.Text = String.Format("{0}, {1}",
 					m_oSpat.IsWordInGrammar(sWord) ? "in grammar" : "not in grammar",
 					bIsDisabled ? "disabled" : "enabled");
@@ -184,7 +190,16 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				m_oAddButton.Enabled = m_oSpat.CanAddWord(sWord);
 				m_oTrainButton.Enabled = m_oSpat.CanTrainWord(sWord);
 				m_oAddBySoundButton.Enabled = m_oAddButton.Enabled;
-				m_oTrainBySoundButton.Enabled = sWord.Length != 0 && m_oSpat.SATInternal.CanTrainWordBySound(sWord, true);
+				// SpatWrapper has no CanTrainWordBySound; a failing host counts as false, as there.
+				try
+				{
+					m_oTrainBySoundButton.Enabled = sWord.Length != 0 && m_oSpat.SATInternal.CanTrainWordBySound(sWord, true);
+				}
+				catch (Exception e)
+				{
+					m_oTrainBySoundButton.Enabled = false;
+					SpatLog.Trace("IaSpeechAccuracyTrainerGuiForm", "RefreshWord", e.ToString(), SmIaErrorLevel.SMIA_ERROR_LEVEL_ERROR);
+				}
 				m_oResetButton.Enabled = m_oSpat.CanResetTranscriptions(sWord);
 				m_oDisableButton.Text = bIsDisabled ? "Enable" : "Disable";
 				m_oDisableButton.Enabled = bIsDisabled || m_oSpat.CanDisableWord(sWord);
