@@ -142,8 +142,13 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				Text = String.Format("Speech Accuracy Trainer - {0} ({1})", m_oSpat.SATInternal.GetUser(), m_oSpat.SATInternal.GetConText());
 				m_oFormatStringsLabel.Text = String.Join("; ", m_oSpat.GetFormatStrings().ToArray());
 				m_oPLMButton.Visible = !m_oSpat.IsCalledFromPLM();
-				m_oWordTextBox.Text = m_oSpat.SATInternal.GetSelectedWord();
-				RefreshWord();
+				// Setting a different word refreshes through TextChanged; the same word is refreshed here.
+				string sSelectedWord = m_oSpat.SATInternal.GetSelectedWord();
+				if (m_oWordTextBox.Text == sSelectedWord)
+				{
+					RefreshWord();
+				}
+				m_oWordTextBox.Text = sSelectedWord;
 
 				if (a_ownerWndHandle == IntPtr.Zero)
 				{
@@ -190,16 +195,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				m_oAddButton.Enabled = m_oSpat.CanAddWord(sWord);
 				m_oTrainButton.Enabled = m_oSpat.CanTrainWord(sWord);
 				m_oAddBySoundButton.Enabled = m_oAddButton.Enabled;
-				// SpatWrapper has no CanTrainWordBySound; a failing host counts as false, as there.
-				try
-				{
-					m_oTrainBySoundButton.Enabled = sWord.Length != 0 && m_oSpat.SATInternal.CanTrainWordBySound(sWord, true);
-				}
-				catch (Exception e)
-				{
-					m_oTrainBySoundButton.Enabled = false;
-					SpatLog.Trace("IaSpeechAccuracyTrainerGuiForm", "RefreshWord", e.ToString(), SmIaErrorLevel.SMIA_ERROR_LEVEL_ERROR);
-				}
+				m_oTrainBySoundButton.Enabled = m_oSpat.CanTrainWordBySound(sWord);
 				m_oResetButton.Enabled = m_oSpat.CanResetTranscriptions(sWord);
 				m_oDisableButton.Text = bIsDisabled ? "Enable" : "Disable";
 				m_oDisableButton.Enabled = bIsDisabled || m_oSpat.CanDisableWord(sWord);

@@ -98,6 +98,31 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 		}
 
 		/// <summary>
+		/// Same pattern as CanAddWord, asking whether the word can be trained by sound.
+		/// </summary>
+		public bool CanTrainWordBySound(string word)
+		{
+			bool bCanTrain = false;
+
+			if (String.IsNullOrEmpty(word))
+			{ return false; }
+
+			using (new SpatLog("SpatWrapper", "CanTrainWordBySound", word))
+			{
+				try
+				{
+					bCanTrain = sat.CanTrainWordBySound(word, true);
+				}
+				catch (Exception ex)
+				{
+					SpatLog.Trace("SpatWrapper", "CanTrainWordBySound", ex.ToString(), SmIaErrorLevel.SMIA_ERROR_LEVEL_ERROR);
+				}
+			}
+
+			return bCanTrain;
+		}
+
+		/// <summary>
 		/// Same pattern as CanAddWord, asking whether the word's transcriptions can be reset.
 		/// </summary>
 		public bool CanResetTranscriptions (string word)

@@ -42,7 +42,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 			Program.Check(oSpat.DisableWord("hello") == SpatErrors.SPATERROR_DISABLEWORDFAILED, "disable");
 			Program.Check(oSpat.EnableWord("hello") == SpatErrors.SPATERROR_ENABLEWORDFAILED, "enable");
 			Program.Check(!oSpat.CanAddWord("hello") && !oSpat.CanTrainWord("hello") && !oSpat.CanResetTranscriptions("hello")
-				&& !oSpat.CanDisableWord("hello") && !oSpat.IsWordDisabled("hello") && !oSpat.IsWordInGrammar("hello"), "queries");
+				&& !oSpat.CanDisableWord("hello") && !oSpat.CanTrainWordBySound("hello") && !oSpat.IsWordDisabled("hello") && !oSpat.IsWordInGrammar("hello"), "queries");
 			Program.Check(oSpat.GetTranscriptions("hello", false).Count == 0 && oSpat.GetSimilarWords("hello").Count == 0
 				&& oSpat.GetFormatStrings().Count == 0, "lists");
 			Program.Check(!oSpat.ShowPLM(IntPtr.Zero, "de-DE", "", "", false), "ShowPLM");
@@ -56,7 +56,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 			SpatWrapper oSpat = new SpatWrapper(oHost);
 
 			Program.Check(!oSpat.CanAddWord("") && !oSpat.CanTrainWord(null) && !oSpat.CanResetTranscriptions("")
-				&& !oSpat.CanDisableWord("") && !oSpat.IsWordDisabled(null) && !oSpat.IsWordInGrammar(""), "answers");
+				&& !oSpat.CanDisableWord("") && !oSpat.CanTrainWordBySound("") && !oSpat.IsWordDisabled(null) && !oSpat.IsWordInGrammar(""), "answers");
 			Program.Check(oHost.m_oCalls.Count == 0, "host called");
 		}
 
