@@ -74,10 +74,11 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				AddPicture(Resources.nuanceBottom, 0, 560, DockStyle.Bottom);
 
 				AddLabel("Word:", 10, 20);
-				m_oWordTextBox = AddControl<TextBox>("m_oWordTextBox", 120, 18, 300, 20);
+				m_oWordTextBox = AddControl<TextBox>("m_oWordTextBox", 120, 18, 200, 20);
 				m_oWordTextBox.TextChanged += delegate { RefreshWord(); };
-				m_oWordStateLabel = AddLabel("", 430, 20);
+				m_oWordStateLabel = AddLabel("", 330, 20);
 				m_oWordStateLabel.Name = "m_oWordStateLabel";
+				m_oWordStateLabel.Width = 220;
 
 				AddLabel("Transcriptions:", 10, 50);
 				m_oTranscriptionsListBox = AddControl<ListBox>("m_oTranscriptionsListBox", 120, 48, 200, 80);
