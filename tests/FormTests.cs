@@ -12,6 +12,9 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 {
 	public static class FormTests
 	{
+		private static Exception s_oError;
+		private static string s_sOutcome;
+
 		/// <summary>
 		/// Shows the trainer for the host's selected word, runs a_oUse on the shown form and
 		/// closes it; returns the form's last outcome text.
@@ -21,8 +24,21 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 			SpeechAccuracyTrainerGuiImpl oGui = new SpeechAccuracyTrainerGuiImpl();
 			oGui.Initialize(a_oHost, "de-DE", "lang", "skin");
 			oGui.SetDisplayShareButton(true);
-			Exception oError = null;
-			string sOutcome = null;
+			Thread oUser = Use(a_oUse);
+			oGui.ShowTrainer(IntPtr.Zero, true, "playback", "recording");
+			oUser.Join();
+			oGui.Deinitialize();
+			return Outcome();
+		}
+
+		/// <summary>
+		/// Starts a thread that waits for the shown trainer form, runs a_oUse on it on the
+		/// trainer thread and closes it; Outcome tells how that went once the thread has ended.
+		/// </summary>
+		internal static Thread Use(Action<Form> a_oUse)
+		{
+			s_oError = null;
+			s_sOutcome = null;
 			Thread oUser = new Thread(delegate()
 			{
 				Form oForm = null;
@@ -38,30 +54,35 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 					try
 					{
 						a_oUse(oForm);
-						sOutcome = Get<Label>(oForm, "m_oOutcomeLabel").Text;
+						s_sOutcome = Get<Label>(oForm, "m_oOutcomeLabel").Text;
 					}
 					catch (Exception e)
 					{
-						oError = e;
+						s_oError = e;
 					}
 					oForm.Close();
 				}));
 			});
 			oUser.Start();
-			oGui.ShowTrainer(IntPtr.Zero, true, "playback", "recording");
-			oUser.Join();
-			oGui.Deinitialize();
-			if (oError != null)
-				throw oError;
-			return sOutcome;
+			return oUser;
 		}
 
-		private static T Get<T>(Form a_oForm, string a_sName) where T : Control
+		/// <summary>
+		/// Throws what a_oUse threw, else returns the form's last outcome text.
+		/// </summary>
+		internal static string Outcome()
+		{
+			if (s_oError != null)
+				throw s_oError;
+			return s_sOutcome;
+		}
+
+		internal static T Get<T>(Form a_oForm, string a_sName) where T : Control
 		{
 			return (T)a_oForm.Controls.Find(a_sName, true)[0];
 		}
 
-		private static void Click(Form a_oForm, string a_sName)
+		internal static void Click(Form a_oForm, string a_sName)
 		{
 			Button oButton = Get<Button>(a_oForm, a_sName);
 			Program.Check(oButton.Enabled, a_sName + " enabled");
@@ -195,6 +216,37 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 			});
 			Program.Check(sOutcome == "Add 'hello' failed: SPATERROR_ADDWORDFAILED", sOutcome);
 			Program.Check(oHost.m_sFinished == null, "finished with " + oHost.m_sFinished);
+		}
+
+		public static void TestShowTrainerThrowsBeforeInitializeAndWhenNotModal()
+		{
+			SpeechAccuracyTrainerGuiImpl oGui = new SpeechAccuracyTrainerGuiImpl();
+			string sError = null;
+			try
+			{
+				oGui.ShowTrainer(IntPtr.Zero, true, "playback", "recording");
+			}
+			catch (Exception e)
+			{
+				sError = e.Message;
+			}
+			Program.Check(sError == "Not properly initialized", "before Initialize: " + sError);
+
+			oGui.Initialize(new TestHost(), "de-DE", "lang", "skin");
+			sError = null;
+			try
+			{
+				oGui.ShowTrainer(IntPtr.Zero, false, "playback", "recording");
+			}
+			catch (NotSupportedException e)
+			{
+				sError = e.Message;
+			}
+			finally
+			{
+				oGui.Deinitialize();
+			}
+			Program.Check(sError == "Not implemented", "not modal: " + sError);
 		}
 	}
 }
