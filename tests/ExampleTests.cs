@@ -30,7 +30,8 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 				Console.SetOut(oOut);
 			}
 			oUser.Join();
-			Program.Check(FormTests.Outcome() == "Add 'hallo': done", FormTests.Outcome());
+			string sOutcome = FormTests.Outcome();
+			Program.Check(sOutcome == "Add 'hallo': done", sOutcome);
 			string sPrinted = oPrinted.ToString();
 			Program.Check(sPrinted.Contains("AddWord hallo h a l o") && sPrinted.Contains("TrainingFinished hallo")
 				&& sPrinted.Contains("hallo: h a l o"), sPrinted);
