@@ -153,8 +153,8 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Example
 
 		public void TrainingFinished(string a_newGrapheme)
 		{
+			Call("TrainingFinished " + (a_newGrapheme ?? "(no word)"), true);
 			m_sFinished = a_newGrapheme;
-			Console.WriteLine("TrainingFinished " + (a_newGrapheme ?? "(no word)"));
 		}
 
 		public bool IsCalledFromPLM()

@@ -361,16 +361,20 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 						new ShowTrainerDelegate(ShowTrainerForm), a_pOwnerWndHandle, a_sPlaybackDevSettings, a_sRecordingDevSettings);
 
 					// The caller's thread waits here until the trainer thread has finished
-					// ShowTrainerForm. It pumps Windows Forms messages every 10 ms so its own
-					// windows keep responding.
-					while (oAsyncResult.Status != DispatcherOperationStatus.Completed)
+					// ShowTrainerForm, the call was aborted or the thread's dispatcher loop has
+					// ended. It pumps Windows Forms messages every 10 ms so its own windows keep
+					// responding.
+					Thread oTrainerThread = m_oTrainerThread;
+					while (oAsyncResult.Status != DispatcherOperationStatus.Completed
+						&& oAsyncResult.Status != DispatcherOperationStatus.Aborted && oTrainerThread.IsAlive)
 					{
 						System.Windows.Forms.Application.DoEvents();
 						Thread.Sleep(10);
 					}
 
-					// The bool returned by ShowTrainerForm; false means showing the form threw.
-					bool bResult = (bool)oAsyncResult.Result;
+					// The bool returned by ShowTrainerForm; false means showing the form threw,
+					// no bool that ShowTrainerForm did not return.
+					bool bResult = oAsyncResult.Result is bool && (bool)oAsyncResult.Result;
 
 					if (!bResult)
 					{

@@ -213,12 +213,13 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 			{
 				oHost.m_bFail = true;
 				Click(oForm, "m_oAddButton");
+				oHost.m_bFail = false;
 			});
 			Program.Check(sOutcome == "Add 'hello' failed: SPATERROR_ADDWORDFAILED", sOutcome);
 			Program.Check(oHost.m_sFinished == null, "finished with " + oHost.m_sFinished);
 		}
 
-		public static void TestShowTrainerThrowsBeforeInitializeAndWhenNotModal()
+		public static void TestShowTrainerThrowsBeforeInitializeWhenNotModalAndWhenTheHostFails()
 		{
 			SpeechAccuracyTrainerGuiImpl oGui = new SpeechAccuracyTrainerGuiImpl();
 			string sError = null;
@@ -247,6 +248,18 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 				oGui.Deinitialize();
 			}
 			Program.Check(sError == "Not implemented", "not modal: " + sError);
+
+			TestHost oHost = Host("hello");
+			sError = null;
+			try
+			{
+				Show(oHost, delegate(Form oForm) { oHost.m_bFail = true; });
+			}
+			catch (Exception e)
+			{
+				sError = e.Message;
+			}
+			Program.Check(sError == "Show form failed", "host failed: " + sError);
 		}
 	}
 }
