@@ -372,8 +372,8 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 						Thread.Sleep(10);
 					}
 
-					// The bool returned by ShowTrainerForm; false means showing the form threw,
-					// no bool that ShowTrainerForm did not return.
+					// The bool returned by ShowTrainerForm; false means showing the form threw.
+					// Without a bool the call never finished, which counts as false.
 					bool bResult = oAsyncResult.Result is bool && (bool)oAsyncResult.Result;
 
 					if (!bResult)
