@@ -193,9 +193,9 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 
 				try
 				{
-					string[] transcriptions = sat.GetFormatStrings();
-					if (transcriptions != null && transcriptions.Length != 0)
-						allFormatStrings.AddRange(transcriptions);
+					string[] formatStrings = sat.GetFormatStrings();
+					if (formatStrings != null && formatStrings.Length != 0)
+						allFormatStrings.AddRange(formatStrings);
 				}
 				catch (Exception ex)
 				{
@@ -222,9 +222,9 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 
 				try
 				{
-					string[] transcriptions = sat.GetSimilarWords(word);
-					if (transcriptions != null && transcriptions.Length != 0)
-						allSimilarWords.AddRange(transcriptions);
+					string[] similarWords = sat.GetSimilarWords(word);
+					if (similarWords != null && similarWords.Length != 0)
+						allSimilarWords.AddRange(similarWords);
 				}
 				catch (Exception ex)
 				{
@@ -431,7 +431,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 		/// </summary>
 		public bool CanDisableWord (string word)
 		{
-			bool bCanDelete = false;
+			bool bCanDisable = false;
 
 			if (String.IsNullOrEmpty(word))
 			{ return false; }
@@ -440,7 +440,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 			{
 				try
 				{
-					bCanDelete = sat.CanDisableWord(word, true);
+					bCanDisable = sat.CanDisableWord(word, true);
 				}
 				catch (Exception ex)
 				{
@@ -449,7 +449,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				}
 			}
 
-			return bCanDelete;
+			return bCanDisable;
 		}
 
 		/// <summary>
@@ -458,7 +458,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 		/// </summary>
 		public bool IsWordDisabled (string word)
 		{
-			bool bIsGraphemeDeleted = false;
+			bool bIsWordDisabled = false;
 
 			if (String.IsNullOrEmpty(word))
 			{ return false; }
@@ -467,7 +467,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 			{
 				try
 				{
-					bIsGraphemeDeleted = sat.IsWordDisabled(word, true);
+					bIsWordDisabled = sat.IsWordDisabled(word, true);
 				}
 				catch (Exception ex)
 				{
@@ -476,7 +476,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 				}
 			}
 
-			return bIsGraphemeDeleted;
+			return bIsWordDisabled;
 		}
 
 		/// <summary>
