@@ -8,10 +8,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using System.Windows.Markup;
-using System.IO.Packaging;
-using System.Windows.Controls;
 using TalleRia.InterActive.Internal;
 
 namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal

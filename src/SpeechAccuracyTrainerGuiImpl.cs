@@ -11,7 +11,6 @@ using System;
 using System.Threading;
 using System.Windows.Threading;
 using TalleRia.InterActive.Internal;
-using System.Windows;
 
 namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 {
