@@ -108,8 +108,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 		{
 			using (new SpatLog("SpeechAccuracyTrainerGuiImpl", "StartTrainerThread", ""))
 			{
-				ThreadStart oStart = new ThreadStart(TrainerThread);
-				m_oTrainerThread = new Thread(oStart);
+				m_oTrainerThread = new Thread(TrainerThread);
 				// WPF windows need an STA thread; as a background thread it does not keep the
 				// process alive while its dispatcher loop runs.
 				m_oTrainerThread.SetApartmentState(ApartmentState.STA);
@@ -394,7 +393,7 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Internal
 		/// </summary>
 		public bool GetDisplayShareButton()
 		{
-			return (m_oTrainerForm.DisplayShare);
+			return m_oTrainerForm.DisplayShare;
 		}
 
 		/// <summary>
