@@ -13,6 +13,9 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Example
 		[STAThread]
 		public static void Main(string[] a_aArgs)
 		{
+			// Under Mono, ShowTrainer's DoEvents on this thread and the trainer thread's new windows
+			// meet in libX11's input method code, which crashes now and then; input methods are off.
+			Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
 			Lexicon oLexicon = new Lexicon();
 			oLexicon.m_oWords["hello"] = new string[] { "h @ l oU" };
 			oLexicon.m_oWords["help"] = new string[] { "h E l p" };

@@ -12,6 +12,8 @@ namespace TalleRia.InterActive.SpeechAccuracyTrainer.Tests
 		[STAThread]
 		public static int Main()
 		{
+			// As in the example: Mono's input methods crash when DoEvents and the trainer thread meet.
+			Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
 			int iPassed = 0, iFailed = 0;
 			foreach (Type oType in typeof(Program).Assembly.GetTypes())
 			{
